@@ -98,7 +98,7 @@ namespace Treat.MR
 		}
 		#endregion
 
-        public virtual object GetOneValueStore(string pStoreName, object[] pTS)
+        public virtual object GetOneValueStore(string pStoreName, params object[] pTS)
 		{
             Npgsql.NpgsqlCommand vCmd;
             vCmd = new Npgsql.NpgsqlCommand(pStoreName, bsConn);
@@ -106,7 +106,7 @@ namespace Treat.MR
 			object vKQ;
 			for(int i=0;i<pTS.Length;i++)
 			{
-				vCmd.Parameters.AddWithValue("$" + i.ToString() + 1.ToString(),pTS[i]);
+				vCmd.Parameters.AddWithValue("",pTS[i]);
 			}
 			vKQ = vCmd.ExecuteScalar();
 			return vKQ;

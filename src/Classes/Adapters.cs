@@ -2,15 +2,11 @@ using System;
 using System.Data;
 using Npgsql;
 using System.Collections;
-using DevExpress.XtraLayout;
-using Janus.Windows.GridEX;
 using LibraryApp;
-using DanhMucB;
-using HospitalToaThuoc;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
 using MessageBoxAdv;
-using DanhMuc;
+using OT.Common;
 
 namespace Treat.MR.Classes
 {
@@ -628,7 +624,7 @@ namespace Treat.MR.Classes
                                                  NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Numeric,
                                                  NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar,
                                                  NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Timestamp, NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Numeric,
-                                                 NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Numeric,
+                                                 NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Varchar,
                                                  NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar
                                                 };
                 object[] pValue = { pSoHD, pNgayHD, pNgayLap, pLoaiXN, pMaBN, pMaKH, pMaDT, pMaNV, pMaDV, pNoiTru, pKhoCPCha, pKhoCP, pThanhTien, pNgayUong, pMaICD
@@ -2146,7 +2142,7 @@ namespace Treat.MR.Classes
                 {
                     object[,] objKeys = { { "macls", macls }, { "maicd", "" } };
                     objKeys[1, 1] = dr["maicd"]?.ToString() ?? "";
-                    ExecuteNonQuery(this.trans, CommandType.Text, strInsCauHinh, CreateParameters(objKeys));
+                    ExecuteNonQuery(this.trans, CommandType.Text, strInsCauHinh, CreateParameters.ParamArray(objKeys));
                 }
                 this.trans.Commit();
             }
@@ -2204,7 +2200,7 @@ namespace Treat.MR.Classes
         /// <returns></returns>
         public bool checkKhoaNgay(int pngay)
         {
-            return checkKhoaNgay(pngay);
+            return CheckKhoaNgay(pngay, (pngay / 100 % 100).ToString("00"), (pngay / 10000).ToString());
         }
 
         #endregion

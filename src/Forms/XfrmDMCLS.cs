@@ -2,7 +2,8 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using DevExpress.XtraTab;
-using Janus.Windows.GridEX;
+using LibraryApp;
+using OT.Common;
 
 namespace Treat.MR.Forms
 {
@@ -436,10 +437,15 @@ namespace Treat.MR.Forms
                         }
                         break;
                     case "btnClose":
-                        // In edit mode this button reads "Bỏ qua". It only unlocks the tabs and
-                        // restores view mode, and the grids keep their in-memory contents.
+                        // In edit mode this button reads "Bỏ qua". Both grids go back to the
+                        // snapshots taken when editing started, the tabs are unlocked and view
+                        // mode is restored.
                         if (btnClose.Text == "Bỏ qua")
                         {
+                            dtICD = dtICD_Old.Copy();
+                            dtChon = dtChon_Old.Copy();
+                            dgICD.DataSource = dtICD;
+                            dgCauHinh.DataSource = dtChon;
                             setTab(xTab.SelectedTabPage.Name, true);
 
                             setButton(2);
