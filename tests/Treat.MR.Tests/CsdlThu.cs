@@ -1,3 +1,5 @@
+using System.Configuration;
+using System.Reflection;
 using LibraryApp;
 using Npgsql;
 using Xunit;
@@ -40,11 +42,16 @@ namespace Treat.MR.Tests
                 return vCmd.ExecuteScalar();
         }
 
-        /// <summary>Changes a system parameter in the running program's settings.</summary>
+        /// <summary>
+        /// Changes a system parameter in the settings that the running program has loaded. Mono
+        /// neither reloads appSettings after a save nor keeps one collection of them, so the change
+        /// goes into its cached configuration, and the file is left alone.
+        /// </summary>
         protected static void DatThamSo(string pKey, string pValue)
         {
-            if (SettingApp.ReadAppSetting(pKey) != pValue)
-                SettingApp.AddUpdateAppSettings(pKey, pValue);
+            object vSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Configuration vConfig = (Configuration)vSystem.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vSystem);
+            vConfig.AppSettings.Settings[pKey].Value = pValue;
         }
     }
 }

@@ -6,8 +6,8 @@ using System.Windows.Forms;
 namespace Treat.MR.Tests
 {
     /// <summary>
-    /// Answers the message boxes that a click opens, by clicking the dialog's own button, and
-    /// keeps the caption and text of each one.
+    /// Answers the message boxes that a click opens by clicking the dialog's own button (the given
+    /// answer, else OK), and keeps the caption and text of each one.
     /// </summary>
     public sealed class HopThoai : System.IDisposable
     {
@@ -27,8 +27,8 @@ namespace Treat.MR.Tests
                         continue;
                     FieldInfo vText = vForm.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                     DaHien.Add(vForm.Text + ": " + vText?.GetValue(vForm));
-                    Button vButton = vForm.Controls.OfType<Button>().FirstOrDefault(b => b.DialogResult == traLoi)
-                        ?? vForm.Controls.OfType<Button>().First();
+                    Button vButton = vForm.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == traLoi.ToString())
+                        ?? vForm.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "OK");
                     vButton.PerformClick();
                 }
             };

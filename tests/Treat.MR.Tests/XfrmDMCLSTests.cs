@@ -65,12 +65,171 @@ namespace Treat.MR.Tests
             Application.DoEvents();
         }
 
+        private void Bam(string pButton)
+        {
+            Tim<Button>(pButton).PerformClick();
+            Application.DoEvents();
+        }
+
+        private string[] DaLuu(string pMaCLS)
+        {
+            DataTable vDt = new DataTable();
+            new Npgsql.NpgsqlDataAdapter("SELECT maicd FROM current.cauhinh_cls_icd WHERE macls = '" + pMaCLS + "' ORDER BY maicd", LibraryApp.ClsConnection.conn).Fill(vDt);
+            return vDt.Rows.Cast<DataRow>().Select(r => r[0].ToString()).ToArray();
+        }
+
         [Fact]
-        public void Mo_LietKeCLSDangDung()
+        public void Mo_LietKeCLSDangDung_ToXenKe_VaTheoDongHienHanh()
         {
             MoManHinh();
             Assert.Equal(new[] { "CLS02", "CLS01" }, Cot("dgDanhMuc", "macls"));
             Assert.Equal("CLS02", Tim<TextBox>("txtMaCLS").Text);
+
+            frm.BindingContext[Tim<GridControl>("dgDanhMuc").DataSource].Position = 1;
+            Application.DoEvents();
+            Assert.Equal("CLS01", Tim<TextBox>("txtMaCLS").Text);
+            Assert.Equal("Công thức máu", Tim<TextBox>("txtTenCLS").Text);
+
+            GridControl vGrid = Tim<GridControl>("dgDanhMuc");
+            using (System.Drawing.Bitmap vBmp = new System.Drawing.Bitmap(vGrid.Width, vGrid.Height))
+            {
+                vGrid.DrawToBitmap(vBmp, new System.Drawing.Rectangle(0, 0, vGrid.Width, vGrid.Height));
+                System.Drawing.Rectangle vCell = vGrid.GetCellDisplayRectangle(1, 0, false);
+                Assert.Equal(System.Drawing.Color.Azure.ToArgb(), vBmp.GetPixel(vCell.Right - 3, vCell.Bottom - 3).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void Mo_TheoThamSoThongTu37()
+        {
+            DatThamSo("thongtu37", "1");
+            MoManHinh();
+            Assert.Equal(new[] { "CLS04" }, Cot("dgDanhMuc", "macls"));
+        }
+
+        [Fact]
+        public void MoCauHinh_ChiaMaICDTheoCLSHienHanh()
+        {
+            MoCauHinh();
+            Assert.Equal("Cấu hình CLS : [CLS02] Siêu âm bụng", Tim<Control>("grCauHinh").Text);
+            Assert.Equal(new[] { "A00", "C00" }, Cot("dgICD", "maicd"));
+            Assert.Equal(new[] { "A01" }, Cot("dgCauHinh", "maicd"));
+        }
+
+        [Fact]
+        public void MoCauHinh_TaoBangLienKetKhiChuaCo()
+        {
+            ThucThi("DROP TABLE current.cauhinh_cls_icd");
+            MoCauHinh();
+            Assert.Equal(0L, GiaTri("SELECT count(*) FROM current.cauhinh_cls_icd"));
+            Assert.Equal(new[] { "A00", "A01", "C00" }, Cot("dgICD", "maicd"));
+            Assert.Empty(Cot("dgCauHinh", "maicd"));
+        }
+
+        [Fact]
+        public void CapNhat_ChuyenTungMa()
+        {
+            MoCauHinh();
+            Assert.False(Tim<Button>("btnChon1").Enabled);
+            Bam("btnAdd");
+            Assert.Equal("Lưu", Tim<Button>("btnAdd").Text);
+            Assert.Equal("Bỏ qua", Tim<Button>("btnClose").Text);
+            Assert.True(Tim<Button>("btnChon1").Enabled && Tim<Button>("btnChonAll").Enabled
+                && Tim<Button>("btnBochon1").Enabled && Tim<Button>("btnBoChonAll").Enabled);
+            Assert.False(Tim<XtraTabPage>("xDMCLS").PageEnabled);
+
+            Bam("btnChon1");
+            Assert.Equal(new[] { "C00" }, Cot("dgICD", "maicd"));
+            Assert.Equal(new[] { "A01", "A00" }, Cot("dgCauHinh", "maicd"));
+            Assert.Equal("A00", View("dgCauHinh").GetRowCellValue(View("dgCauHinh").FocusedRowHandle, "maicd"));
+
+            frm.BindingContext[Tim<GridControl>("dgCauHinh").DataSource].Position = 0;
+            Bam("btnBochon1");
+            Assert.Equal(new[] { "C00", "A01" }, Cot("dgICD", "maicd"));
+            Assert.Equal(new[] { "A00" }, Cot("dgCauHinh", "maicd"));
+        }
+
+        [Fact]
+        public void CapNhat_ChuyenTatCa_HoiTruoc()
+        {
+            MoCauHinh();
+            Bam("btnAdd");
+            using (HopThoai vHop = new HopThoai(DialogResult.No))
+                Bam("btnChonAll");
+            Assert.Equal(new[] { "A00", "C00" }, Cot("dgICD", "maicd"));
+
+            using (HopThoai vHop = new HopThoai(DialogResult.Yes))
+            {
+                Bam("btnChonAll");
+                Assert.Equal(new[] { "Xác nhận: Đồng ý chọn tất cả?" }, vHop.DaHien);
+            }
+            Assert.Empty(Cot("dgICD", "maicd"));
+            Assert.Equal(new[] { "A01", "A00", "C00" }, Cot("dgCauHinh", "maicd"));
+
+            using (HopThoai vHop = new HopThoai(DialogResult.Yes))
+                Bam("btnBoChonAll");
+            Assert.Equal(new[] { "A00", "A01", "C00" }, Cot("dgICD", "maicd").OrderBy(m => m));
+            Assert.Empty(Cot("dgCauHinh", "maicd"));
+        }
+
+        [Fact]
+        public void CapNhat_KhongCoDongChon_CanhBao()
+        {
+            MoCauHinh();
+            Bam("btnAdd");
+            using (HopThoai vHop = new HopThoai(DialogResult.Yes))
+            {
+                Bam("btnChonAll");
+                Bam("btnChon1");
+                Assert.Equal("Cảnh báo: Chưa chọn dữ liệu !", vHop.DaHien.Last());
+            }
+            Assert.Empty(Cot("dgICD", "maicd"));
+            Assert.Equal(3, Cot("dgCauHinh", "maicd").Length);
+        }
+
+        [Fact]
+        public void Luu_ThayLienKetCuaCLS()
+        {
+            ThucThi("INSERT INTO current.cauhinh_cls_icd VALUES ('CLS01', 'C00')");
+            MoCauHinh();
+            Bam("btnAdd");
+            Bam("btnChon1");
+            Bam("btnAdd");
+            Assert.Equal(new[] { "A00", "A01" }, DaLuu("CLS02"));
+            Assert.Equal(new[] { "C00" }, DaLuu("CLS01"));
+            Assert.Equal("Cập nhật", Tim<Button>("btnAdd").Text);
+            Assert.Equal("Đóng", Tim<Button>("btnClose").Text);
+            Assert.False(Tim<Button>("btnChon1").Enabled);
+            Assert.True(Tim<XtraTabPage>("xDMCLS").PageEnabled && Tim<XtraTabPage>("xCauHinh").PageEnabled);
+        }
+
+        [Fact]
+        public void BoQua_TraLaiHaiDanhSach()
+        {
+            MoCauHinh();
+            Bam("btnAdd");
+            Bam("btnChon1");
+            Bam("btnClose");
+            Assert.Equal(new[] { "A00", "C00" }, Cot("dgICD", "maicd"));
+            Assert.Equal(new[] { "A01" }, Cot("dgCauHinh", "maicd"));
+            Assert.Equal("Cập nhật", Tim<Button>("btnAdd").Text);
+            Assert.True(Tim<XtraTabPage>("xDMCLS").PageEnabled);
+
+            Bam("btnAdd");
+            Bam("btnAdd");
+            Assert.Equal(new[] { "A01" }, DaLuu("CLS02"));
+        }
+
+        [Fact]
+        public void Dong_DongManHinh()
+        {
+            MoCauHinh();
+            using (HopThoai vHop = new HopThoai(DialogResult.OK))
+            {
+                Bam("btnClose");
+                Assert.Empty(vHop.DaHien);
+            }
+            Assert.True(frm.IsDisposed);
         }
     }
 }
