@@ -416,7 +416,8 @@ namespace Treat.MR
                     vSql += "        AND a.toncuoi != 0 ";
                     vSql += "        AND a.uutien != '2' ";
                     vSql += "        AND a.xoa = 0 ";
-                    vSql += "        AND coalesce(a.madv, '') = '' ";
+                    vSql += "        AND coalesce(a.madv, '') = :madv ";
+                    vParams.Add(TextParam("madv", pMaTT));
                     vSql += " GROUP BY a.uutien, a.oid, a.mahh ,b.tenhh ,b.dvt, a.handung, a.solo, a.giavat, a.giaxuat, a.giabhyt, a.giakc ";
                     vSql += " HAVING sum(coalesce(a.toncuoi, 0) - coalesce(a.tamxuat,0)) > 0 ";
                     vSql += " ORDER BY  a.uutien, RPAD(REVERSE(REPLACE(a.handung, '/', '')),8,'0'), a.oid ";

@@ -680,7 +680,6 @@ namespace Treat.MR.Classes
             }
             catch (Exception ex)
             {
-                pTrans.Rollback();
                 throw ex;
             }
         }
@@ -1102,6 +1101,7 @@ namespace Treat.MR.Classes
                             dnew["change"] = 1;
                             dnew["cachuong"] = pCachUong;
                             dnew["stt"] = pSTTThuoc;
+                            dnew["tutruc"] = pMaTT;
                             if (dblTonCuoi >= pSoLuong)
                             {
                                 dnew["soluong"] = pSoLuong;
@@ -1226,6 +1226,7 @@ namespace Treat.MR.Classes
                             dnew["change"] = 0;
                             dnew["cachuong"] = pCachUong;
                             dnew["stt"] = intSTT != -1 ? intSTT : pSTTThuoc;
+                            dnew["tutruc"] = pMaTT;
                             if (dblTonCuoi >= pSoLuong)
                             {
                                 dnew["soluong"] = pSoLuong;
