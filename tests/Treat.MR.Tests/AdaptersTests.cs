@@ -238,5 +238,114 @@ namespace Treat.MR.Tests
             Assert.Equal(0L, GiaTri("SELECT count(*) FROM current.chungtu"));
             Assert.Equal(DBNull.Value, GiaTri("SELECT toangoaitru FROM current.bnnoitru"));
         }
+
+        [Fact]
+        public void TrangThaiCapPhat()
+        {
+            LuuToa(KeThuoc(6));
+            DataTable vThuoc = ad.getChungTuDetail("HD001", "BN01", "BA01", 0, 0);
+            Assert.False(ad.CheckDaIn("BN01", "BA01", "HD001"));
+
+            ad.CheckKhongLayThuoc("HD001", "BN01", "BA01", KHO, THANG, NAM, vThuoc);
+            Assert.Equal(2, ad.checkDaIn("HD001", "BN01", "BA01"));
+            Assert.Equal(2, ad.CheckKhongIn("HD001", NGAY, "BN01", "BA01", 0));
+            Assert.Equal(new object[] { 0m, 0m }, new[] { TonKho("L1", "tamxuat"), TonKho("L2", "tamxuat") });
+            Assert.Equal(2m, GiaTri("SELECT max(dain) FROM current.pshdxn"));
+
+            ad.checkPhucHoiToa("HD001", "BN01", "BA01", KHO, THANG, NAM, vThuoc);
+            Assert.Equal(0, ad.checkDaIn("HD001", "BN01", "BA01"));
+            Assert.Equal(new object[] { 4m, 2m }, new[] { TonKho("L1", "tamxuat"), TonKho("L2", "tamxuat") });
+
+            ad.CheckTruKho("NV01", "HD001", "BN01", "BA01", KHO, THANG, NAM, vThuoc);
+            Assert.True(ad.CheckDaIn("BN01", "BA01", "HD001"));
+            Assert.Equal(1, ad.checkDaIn("HD001", "BN01", "BA01"));
+            Assert.Equal(new object[] { 0m, 4m, 0m }, new[] { TonKho("L1", "tamxuat"), TonKho("L1", "xuat"), TonKho("L1", "toncuoi") });
+            Assert.Equal(new object[] { 0m, 2m, 8m }, new[] { TonKho("L2", "tamxuat"), TonKho("L2", "xuat"), TonKho("L2", "toncuoi") });
+
+            ad.CheckTruKho("NV01", "HD001", "BN01", "BA01", KHO, THANG, NAM, vThuoc);
+            ad.CheckKhongLayThuoc("HD001", "BN01", "BA01", KHO, THANG, NAM, vThuoc);
+            Assert.Equal(new object[] { 4m, 1m }, new[] { TonKho("L1", "xuat"), GiaTri("SELECT dain FROM current.chungtu") });
+
+            ad.setDangChinh("HD001", "BN01", "BA01", 1);
+            Assert.Equal(1, ad.checkDangChinh("HD001", "BN01", "BA01"));
+            Assert.Equal(1, ad.CheckStatus("HD001", NGAY, "BN01", "BA01", 0));
+            Assert.True(ad.CheckDaThu("HD001", NGAY, "BN01", "BA01", 0, 0));
+            Assert.False(ad.CheckDaThu("HD001", NGAY, "BN01", "BA01", 0, 1));
+        }
+
+        [Fact]
+        public void TraCuuTonKhoVaThuoc()
+        {
+            ThucThi(@"INSERT INTO current.dmcapdo VALUES ('3', 'Nặng');
+                INSERT INTO current.psttthuoc VALUES ('TH02', 'TH01', '3');");
+            Assert.Equal(new[] { "L1", "L2" }, Cot(ad.GetCacLoHangHoa(THANG, NAM, "TH01", KHO, ""), "solo"));
+            Assert.Equal(10d, ad.GetHangHoaTonCuoi(THANG, NAM, KHO, "TH01", 1000, 1200, "01/2028", "", "L2", ""));
+            Assert.Equal(3d, ad.GetHangHoaTonCuoi(THANG, NAM, KHO, "TH01", 1000, 1100, "01/2027", "", "T1", "TT1"));
+            Assert.Equal(0d, ad.GetHangHoaTonCuoi(THANG, NAM, "TH02", KHO, ""));
+
+            Hashtable vThuoc = ad.GetHangHoa("TH01");
+            Assert.Equal(new object[] { "Paracetamol", "Viên" }, new[] { vThuoc["tenhh"], vThuoc["dvt"] });
+            Assert.Equal(1m, ad.GetHangHoaBHYT("TH01"));
+            Assert.Null(ad.GetHangHoaBHYT("TH02"));
+            Assert.Equal(1m, ad.GetThuocK("TH01", ""));
+            Assert.Null(ad.GetThuocK("TH01", " and thuock = 0"));
+
+            Assert.True(ad.KiemTraLoTonKho(THANG, NAM, "TH01", 1000, 1200, "01/2028", "L2", "", KHO, ""));
+            Assert.False(ad.KiemTraLoTonKho(THANG, NAM, "TH01", 1000, 1300, "01/2028", "L2", "", KHO, ""));
+            Assert.True(ad.KiemTraLoTonKho(THANG, NAM, "TH01", 1000, 1100, "01/2027", "T1", "", "", "TT1"));
+            Assert.True(ad.Compare2Colums(2, KHO, "HD001", "TH01", 1000, 1100, "01/2027", "L1", "", THANG, NAM, ""));
+            Assert.False(ad.Compare2Colums(2, KHO, "HD001", "TH01", 1000, 1100, "01/2027", "L9", "", THANG, NAM, ""));
+
+            DataTable vChiTiet = ChiTietMoi();
+            Assert.Equal("", ad.KiemTraTuongTacThuoc(vChiTiet, "TH01"));
+            DataRow vDong = vChiTiet.NewRow();
+            vDong["mahh"] = "TH02";
+            vChiTiet.Rows.Add(vDong);
+            Assert.Equal("Ibuprofen Cấp độ: Nặng\n", ad.KiemTraTuongTacThuoc(vChiTiet, "TH01"));
+        }
+
+        [Fact]
+        public void KhoaNgayLamViec()
+        {
+            ThucThi("INSERT INTO current.ngaylv VALUES ('12/2026', '2026-12-14', true), ('12/2026', '2026-12-15', false)");
+            Assert.True(ad.checkKhoaNgay(20261214));
+            Assert.False(ad.checkKhoaNgay(20261215));
+            Assert.False(ad.checkKhoaNgay(20261216));
+            Assert.True(ad.CheckKhoaNgay(20261214, THANG, NAM));
+        }
+
+        [Fact]
+        public void HamDungChung()
+        {
+            Assert.Same(ad, Adapters.Instance);
+            Assert.Equal("Khoa Nội", AdapterRaToa.Instance.GetOneValue("SELECT tendv FROM current.dmdonvi"));
+            Assert.Same(AdapterRaToa.Instance, AdapterRaToa.Instance);
+
+            Assert.Equal(3, ad.getTable("SELECT * FROM current.pstonkho").Rows.Count);
+            Assert.Equal("Khoa Nội", ad.GetOneRow("SELECT tendv FROM current.dmdonvi")["tendv"]);
+            Assert.Empty(ad.GetOneRow("SELECT tendv FROM current.dmdonvi WHERE false"));
+            Assert.Equal("K01", ad.GetOneValue("SELECT madv, tendv FROM current.dmdonvi", "madv"));
+            Assert.Null(ad.GetOneValue("SELECT madv FROM current.dmdonvi WHERE false"));
+            Assert.Equal(1m, ad.GetOneValueStore("current.generatesohd", THANG, NAM, "MAY1", "XBB", "8"));
+
+            using (NpgsqlTransaction vTrans = LibraryApp.ClsConnection.conn.BeginTransaction())
+            {
+                ad.ExecuteNonQuery(vTrans, CommandType.Text, "INSERT INTO current.dmdonvi VALUES (:madv, :tendv)",
+                    Treat.MR.PgFunctions.CreateParameters.ParamArray(new object[,] { { "madv", "K02" }, { "tendv", "Khoa Ngoại" } }));
+                ad.funInsert(new[] { "madv", "tendv" }, new[] { NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar },
+                    "current.dmdonvi", new object[] { "K03", "Khoa Nhi" }, vTrans);
+                ad.funUpdate("current.dmdonvi", new[] { "madv" }, new[] { "madv", "tendv" },
+                    new[] { NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar }, new object[] { "K03", "Khoa Nhi đồng" }, vTrans);
+                ad.funUpdate("UPDATE current.dmdonvi SET tendv = tendv || '.' WHERE madv = 'K02'", vTrans);
+                Assert.Equal(1, ad.GetOneRow("SELECT count(*) AS n FROM current.dmdonvi WHERE tendv = 'Khoa Ngoại.'", vTrans).Count);
+                vTrans.Commit();
+            }
+            ad.funUpdate("UPDATE current.dmdonvi SET tendv = upper(tendv) WHERE madv = 'K01'");
+            Assert.Equal(new[] { "KHOA NỘI", "Khoa Ngoại.", "Khoa Nhi đồng" },
+                Cot(ad.getTable("SELECT tendv FROM current.dmdonvi ORDER BY madv"), "tendv"));
+
+            Assert.Throws<ArgumentNullException>(() => ad.ExecuteNonQuery(null, CommandType.Text, "DELETE FROM current.dmdonvi"));
+            Assert.Equal(3L, GiaTri("SELECT count(*) FROM current.dmdonvi"));
+        }
     }
 }
