@@ -337,7 +337,7 @@ namespace Treat.MR.Tests
                 ad.funUpdate("current.dmdonvi", new[] { "madv" }, new[] { "madv", "tendv" },
                     new[] { NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar }, new object[] { "K03", "Khoa Nhi đồng" }, vTrans);
                 ad.funUpdate("UPDATE current.dmdonvi SET tendv = tendv || '.' WHERE madv = 'K02'", vTrans);
-                Assert.Equal(1, ad.GetOneRow("SELECT count(*) AS n FROM current.dmdonvi WHERE tendv = 'Khoa Ngoại.'", vTrans).Count);
+                Assert.Equal(1L, ad.GetOneRow("SELECT count(*) AS n FROM current.dmdonvi WHERE tendv = 'Khoa Ngoại.'", vTrans)["n"]);
                 vTrans.Commit();
             }
             ad.funUpdate("UPDATE current.dmdonvi SET tendv = upper(tendv) WHERE madv = 'K01'");
