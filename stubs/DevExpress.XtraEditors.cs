@@ -30,7 +30,7 @@ namespace DevExpress.XtraEditors
         public Repository.RepositoryItemTextEdit Properties { get { return properties; } }
     }
 
-    public enum FindMode { Default, Always, FindClick }
+    public enum FindMode { Default, Always }
 }
 
 namespace DevExpress.XtraEditors.Repository
@@ -44,8 +44,8 @@ namespace DevExpress.XtraEditors.Repository
 
 namespace DevExpress.Utils
 {
-    public enum HorzAlignment { Default, Near, Center, Far }
-    public enum DefaultBoolean { True, False, Default }
+    public enum HorzAlignment { Default, Center }
+    public enum DefaultBoolean { Default, False }
 
     public class AppearanceOptions
     {
@@ -67,5 +67,5 @@ namespace DevExpress.Utils
 
 namespace DevExpress.Data
 {
-    public enum ColumnSortOrder { None, Ascending, Descending }
+    public enum ColumnSortOrder { None, Descending }
 }
