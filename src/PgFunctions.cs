@@ -39,14 +39,15 @@ namespace Treat.MR
 			try
 			{
                 Npgsql.NpgsqlCommand vCmd  = new Npgsql.NpgsqlCommand(selectStatement,bsConn);
-                Npgsql.NpgsqlDataReader vDr = vCmd.ExecuteReader();
-				if (vDr.Read()) 
+                using (Npgsql.NpgsqlDataReader vDr = vCmd.ExecuteReader())
 				{
-					vResult = vDr[0];
+					if (vDr.Read()) 
+					{
+						vResult = vDr[0];
+					}
+					else
+						vResult = null;
 				}
-				else
-					vResult = null;
-				vDr.Close();vDr.Dispose();
 			}
 			catch(System.Exception er)
 			{
@@ -60,14 +61,15 @@ namespace Treat.MR
 			try
 			{
                 Npgsql.NpgsqlCommand vCmd  = new Npgsql.NpgsqlCommand(SQL,bsConn);
-                Npgsql.NpgsqlDataReader vDr = vCmd.ExecuteReader();
-				if (vDr.Read()) 
+                using (Npgsql.NpgsqlDataReader vDr = vCmd.ExecuteReader())
 				{
-					vResult = vDr[field];
+					if (vDr.Read()) 
+					{
+						vResult = vDr[field];
+					}
+					else
+						vResult = null;
 				}
-				else
-					vResult = null;
-				vDr.Close();vDr.Dispose();
 			}
 			catch(System.Exception er)
 			{
@@ -425,6 +427,7 @@ namespace Treat.MR
             }
             catch
             {
+                throw;
             }
             return FillTable(vSql, vParams.ToArray());
         }
@@ -446,7 +449,7 @@ namespace Treat.MR
                         "   and xoa = 0" +
                         "   and uutien != '2'" +
                         "   group by mahh";
-                vParams.Add(TextParam("mahh", pMaHH.Trim().Replace("'", "")));
+                vParams.Add(TextParam("mahh", pMaHH.Trim()));
                 vParams.Add(TextParam("thangkt", pThangkt));
                 vParams.Add(TextParam("namkt", pNamkt));
                 vParams.Add(TextParam("khocp", pKhoCP));
@@ -462,7 +465,7 @@ namespace Treat.MR
                         "   and xoa = 0" +
                         "   and uutien != '2'" +
                         "   group by mahh";
-                vParams.Add(TextParam("mahh", pMaHH.Trim().Replace("'", "")));
+                vParams.Add(TextParam("mahh", pMaHH.Trim()));
                 vParams.Add(TextParam("thangkt", pThangkt));
                 vParams.Add(TextParam("namkt", pNamkt));
                 vParams.Add(TextParam("madv", pMaTT));
@@ -489,17 +492,19 @@ namespace Treat.MR
                         "   and thangkt = :thangkt " +
                         "   and namkt   = :namkt " +
                         "   and khocp = :khocp " +
-                        "   and giavat = " + pGiaVAT.ToString() +
-                        "   and giaxuat = " + pGiaXuat.ToString() +
+                        "   and giavat = :giavat" +
+                        "   and giaxuat = :giaxuat" +
                         "   and coalesce(handung,'') = :handung" +
                         "   and coalesce(solo,'') = :solo" +
                         "   and coalesce(madv, '') = ''" +
                         "   and xoa = 0" +
                         "   and uutien != '2'" +
                         "   group by mahh";
-                vParams.Add(TextParam("mahh", pMaHH.Trim().Replace("'", "")));
+                vParams.Add(TextParam("mahh", pMaHH.Trim()));
                 vParams.Add(TextParam("thangkt", pThangKT));
                 vParams.Add(TextParam("namkt", pNamKT));
+                vParams.Add(NumberParam("giavat", pGiaVAT));
+                vParams.Add(NumberParam("giaxuat", pGiaXuat));
                 vParams.Add(TextParam("khocp", pKhoCP));
                 vParams.Add(TextParam("handung", pHanDung));
                 vParams.Add(TextParam("solo", pSoLo));
@@ -511,17 +516,19 @@ namespace Treat.MR
                         " where mahh  = :mahh " +
                         "   and thangkt = :thangkt " +
                         "   and namkt   = :namkt " +
-                        "   and giavat = " + pGiaVAT.ToString() +
-                        "   and giaxuat = " + pGiaXuat.ToString() +
+                        "   and giavat = :giavat" +
+                        "   and giaxuat = :giaxuat" +
                         "   and coalesce(handung,'') = :handung" +
                         "   and coalesce(solo,'') = :solo" +
                         "   and coalesce(madv, '') = :madv" +
                         "   and xoa = 0" +
                         "   and uutien != '2'" +
                         "   group by mahh";
-                vParams.Add(TextParam("mahh", pMaHH.Trim().Replace("'", "")));
+                vParams.Add(TextParam("mahh", pMaHH.Trim()));
                 vParams.Add(TextParam("thangkt", pThangKT));
                 vParams.Add(TextParam("namkt", pNamKT));
+                vParams.Add(NumberParam("giavat", pGiaVAT));
+                vParams.Add(NumberParam("giaxuat", pGiaXuat));
                 vParams.Add(TextParam("handung", pHanDung));
                 vParams.Add(TextParam("solo", pSoLo));
                 vParams.Add(TextParam("madv", pMaTT));
@@ -639,7 +646,7 @@ namespace Treat.MR
             return checking;
         }
 
-        //So sanh so luong nhap > toncuoi > so luong ton kho
+        //So sanh so luong nhap voi ton cua lo: true khi toncuoi >= tamxuat + so luong nhap
         public bool Compare2Colums(double pSoluong, string pKhoCP, string pSoHD, string pMaHH, object pGiaVat
             , object pGiaXuat, string pHandung, string pSoLo, string pVisa
             , string pThangKT, string pNamKT, string pMaTT)
@@ -649,7 +656,7 @@ namespace Treat.MR
             System.Collections.Generic.List<Npgsql.NpgsqlParameter> vParams = new System.Collections.Generic.List<Npgsql.NpgsqlParameter>();
             if (pMaTT.Trim().Equals(""))
             {
-                vSql = " SELECT toncuoi, tamxuat " + " + " + pSoluong.ToString() +
+                vSql = " SELECT toncuoi, tamxuat " + " + :soluong" +
                         " FROM current.pstonkho" +
                         " WHERE khocp    = :khocp " +
                         "   and thangkt = :thangkt " +
@@ -660,12 +667,13 @@ namespace Treat.MR
                         "   and giaxuat =  :giaxuat" +
                         "   and coalesce(handung,'')=:handung" +
                         "   and coalesce(solo,'')=:solo" +
-                        "   and coalesce(madv,'') = ''";
+                        "   and coalesce(madv,'') = ''" +
+                        "   and toncuoi >= coalesce(tamxuat,0) + :soluong";
                 vParams.Add(TextParam("khocp", pKhoCP));
             }
             else
             {
-                vSql = " SELECT toncuoi, tamxuat " + " + " + pSoluong.ToString() +
+                vSql = " SELECT toncuoi, tamxuat " + " + :soluong" +
                     " FROM current.pstonkho" +
                         " WHERE thangkt = :thangkt " +
                         "   and namkt   = :namkt " +
@@ -675,7 +683,8 @@ namespace Treat.MR
                         "   and giaxuat =  :giaxuat" +
                         "   and coalesce(handung,'')=:handung" +
                         "   and coalesce(solo,'')=:solo" +
-                        "   and coalesce(madv,'') = :madv";
+                        "   and coalesce(madv,'') = :madv" +
+                        "   and toncuoi >= coalesce(tamxuat,0) + :soluong";
                 vParams.Add(TextParam("madv", pMaTT));
             
             }
@@ -686,6 +695,7 @@ namespace Treat.MR
             vParams.Add(NumberParam("giaxuat", pGiaXuat));
             vParams.Add(TextParam("handung", pHandung));
             vParams.Add(TextParam("solo", pSoLo));
+            vParams.Add(NumberParam("soluong", pSoluong));
             System.Collections.Hashtable vResultKT = FirstRow(vSql, vParams.ToArray());
             
             if (vResultKT.Count > 0)

@@ -25,7 +25,7 @@ namespace Treat.MR
             }
             catch (ConfigurationErrorsException)
             {
-                XMsgBox.Error("Lỗi cập nhật cấu hình. \n" + key + "\n" + key);
+                XMsgBox.Error("Lỗi cập nhật cấu hình. \n" + key + "\n" + value);
             }
         }
 

@@ -1,10 +1,14 @@
 // Stand-in for the DevExpress grid (GridControl, GridView, GridColumn), which no package registry
 // serves. The grid is a Windows Forms DataGridView that shows its DataSource's rows in the view's
 // visible columns, keeps its focused row on the form's BindingContext for that list, and paints
-// the BackColor set in RowCellStyle. Grouping, sorting, filter row, find panel and navigator
-// settings are kept and left unused. It is not DevExpress code.
+// the BackColor set in RowCellStyle. The view's filter (ActiveFilterString, what the auto-filter
+// row sets; read back as RowFilter) is written in DataView RowFilter syntax and shows only the
+// rows of a DataTable that pass it, through a DataView of its own: the table's DefaultView is left
+// alone. Grouping, sorting, the filter row's editor, find panel and navigator settings are kept
+// and left unused. It is not DevExpress code.
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.Utils;
@@ -36,9 +40,11 @@ namespace DevExpress.XtraGrid
         public List<BaseView> ViewCollection { get; } = new List<BaseView>();
         public BaseView MainView { get; set; }
 
+        private object vSource;
+
         public new object DataSource
         {
-            get { return base.DataSource; }
+            get { return vSource; }
             set
             {
                 GridView vView = MainView as GridView;
@@ -54,8 +60,23 @@ namespace DevExpress.XtraGrid
                         Columns.Add(vGridCol);
                     }
                 }
-                base.DataSource = value;
+                vSource = value;
+                ApplyFilter();
             }
+        }
+
+        /// <summary>The list the rows are shown from: the DataSource, or a view of it under the filter.</summary>
+        internal object BoundList
+        {
+            get { return base.DataSource; }
+        }
+
+        internal void ApplyFilter()
+        {
+            string strFilter = (MainView as GridView)?.ActiveFilterString ?? "";
+            DataTable vTable = vSource as DataTable;
+            base.DataSource = vTable == null || strFilter == "" ? vSource
+                : new DataView(vTable, strFilter, "", DataViewRowState.CurrentRows);
         }
 
         protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
@@ -133,13 +154,32 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridOptionsFind OptionsFind { get; } = new GridOptionsFind();
         public GridOptionsNavigation OptionsNavigation { get; } = new GridOptionsNavigation();
 
+        private string strActiveFilter = "";
+
+        /// <summary>The filter on the view's rows, in DataView RowFilter syntax; "" shows every row.</summary>
+        public string ActiveFilterString
+        {
+            get { return strActiveFilter; }
+            set
+            {
+                strActiveFilter = value ?? "";
+                GridControl?.ApplyFilter();
+            }
+        }
+
+        /// <summary>The expression the displayed rows are filtered by, "" when none.</summary>
+        public string RowFilter
+        {
+            get { return strActiveFilter; }
+        }
+
         private CurrencyManager Manager
         {
             get
             {
-                if (GridControl == null || GridControl.DataSource == null || GridControl.BindingContext == null)
+                if (GridControl == null || GridControl.BoundList == null || GridControl.BindingContext == null)
                     return null;
-                return (CurrencyManager)GridControl.BindingContext[GridControl.DataSource];
+                return (CurrencyManager)GridControl.BindingContext[GridControl.BoundList];
             }
         }
 

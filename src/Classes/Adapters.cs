@@ -6,7 +6,6 @@ using LibraryApp;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
 using MessageBoxAdv;
-using OT.Common;
 
 namespace Treat.MR.Classes
 {
@@ -659,7 +658,8 @@ namespace Treat.MR.Classes
                             string[] strColumn1 = {"loaitoa","sohd", "ngayhd", "ngaylap","loaixn","madt", "mabn", "makh","khochan","khole","noitru","madv",
                                                 "mahh", "giavat","giaban","solo","handung", "visa","soluong","thanhtien","cachuong",
                                                 "taikhoan", "tenmay", "thangkt", "namkt","kyhieu","giolap",
-                                                "tienvat", "toaxv", "toacon", "macon","giabhyt","thanhtienbhyt","stt","bhyt","iddienbien","tutruc"};
+                                                "tienvat", "toaxv", "toacon", "macon","giabhyt","thanhtienbhyt","stt","bhyt","iddienbien","tutruc",
+                                                "sang","trua","chieu","toi","giakc","thuock"};
                             NpgsqlTypes.NpgsqlDbType[] pType1 = {NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Date, NpgsqlTypes.NpgsqlDbType.Date, NpgsqlTypes.NpgsqlDbType.Varchar,
                                                              NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar,NpgsqlTypes.NpgsqlDbType.Varchar,NpgsqlTypes.NpgsqlDbType.Varchar,
                                                              NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Varchar,NpgsqlTypes.NpgsqlDbType.Varchar,
@@ -667,10 +667,12 @@ namespace Treat.MR.Classes
                                                              NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Numeric,
                                                              NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Varchar,NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Timestamp,
                                                              NpgsqlTypes.NpgsqlDbType.Numeric,NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Varchar, NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Numeric
-                                                             , NpgsqlTypes.NpgsqlDbType.Varchar,NpgsqlTypes.NpgsqlDbType.Varchar };
+                                                             , NpgsqlTypes.NpgsqlDbType.Varchar,NpgsqlTypes.NpgsqlDbType.Varchar
+                                                             , NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Numeric, NpgsqlTypes.NpgsqlDbType.Numeric };
                             object[] pValue1 = {pLoaiToa, pSoHD, pNgayHD, pNgayLap, pLoaiXN, pMaDT, pMaBN, pMaKH,pKhoCPCha,pKhoCP, pNoiTru, pMaDV,
                                                 dr["mahh"], dr["giavat"],dr["giaban"],dr["solo"],dr["handung"],
                                                 dr["visa"],(pSoLuong),(pThanhTienTemp), dr["cachuong"], pTaiKhoan, pTenMay, pThangKT, pNamKT, pKyHieu, pGioLap, (pTienVAT), (pToaXuatVien), (pToaCon), (pMaCon),(pGiaBHYT), (pThanhTienBHYTTemp), (pStt), (pBHYT), (pIDDienBien), matt
+                                                , (pSang), (pTrua), (pChieu), (pToi), (pGiaKC), (pThuocK)
                             };
 
                             this.funInsert(strColumn1, pType1, "current.pshdxn", pValue1, pTrans);
@@ -739,7 +741,7 @@ namespace Treat.MR.Classes
                         {
                             if (!KiemTraLoTonKho(pThangKT, pNamKT, dr["mahh"]?.ToString() ?? "", dr["giavat"], dr["giaban"], dr["handung"]?.ToString() ?? "", dr["solo"]?.ToString() ?? "", dr["visa"]?.ToString() ?? "", pKhoCP, dr["tutruc"]?.ToString() ?? ""))
                             {
-                                XMsgBox.Error("Khi điều chỉnh, mặt hàng : " + dr["mahh"]?.ToString() + " không đủ tồn kho !");
+                                throw new Exception("Khi điều chỉnh, mặt hàng : " + dr["mahh"]?.ToString() + " không đủ tồn kho !");
                             }
                         }
                     }
@@ -1283,6 +1285,7 @@ namespace Treat.MR.Classes
             {
                 trans?.Rollback();
                 MessageBoxAdv.MsgBoxAdv.Error("Lỗi thêm thuốc, VTTH.", ex);
+                throw;
             }
         }
 

@@ -237,7 +237,8 @@ namespace Treat.MR.Forms
             }
         }
         /// <summary>
-        /// Moves every row that passes the available grid's current RowFilter into the chosen list.
+        /// Moves every row that passes the available grid's filter (viewICD.RowFilter, which its
+        /// auto-filter row sets) into the chosen list.
         /// Rows hidden by the filter stay available. For example, with 10 rows and a filter
         /// matching 3, the 3 are merged into dtChon and the 7 others become the new dtICD.
         /// </summary>
@@ -247,9 +248,9 @@ namespace Treat.MR.Forms
             {
                 DataTable dtcopy = dtICD.Copy();
                 // This holds the rows visible under the filter, which are the ones to move.
-                DataTable dtcopy1 = dtICD.DefaultView.ToTable().Copy();
+                DataTable dtcopy1 = new DataView(dtICD, viewICD.RowFilter, "", DataViewRowState.CurrentRows).ToTable();
                 DataTable dtaddnew = new DataTable();
-                var filter = dtICD.DefaultView.RowFilter;
+                var filter = viewICD.RowFilter;
                 // With no filter every row moves. Clone keeps the schema with no rows, so the
                 // available grid ends up empty but still has its columns.
                 if (filter.Trim().Equals(""))
@@ -350,9 +351,9 @@ namespace Treat.MR.Forms
             try
             {
                 DataTable dtcopy = dtChon.Copy();
-                DataTable dtcopy1 = dtChon.DefaultView.ToTable().Copy();
+                DataTable dtcopy1 = new DataView(dtChon, viewCauHinh.RowFilter, "", DataViewRowState.CurrentRows).ToTable();
                 DataTable dtaddnew = new DataTable();
-                var filter = dtChon.DefaultView.RowFilter;
+                var filter = viewCauHinh.RowFilter;
                 if (filter.Trim().Equals(""))
                 {
                     dtaddnew = dtcopy.Clone();
@@ -423,12 +424,14 @@ namespace Treat.MR.Forms
                         else
                         {
                             this.Cursor = Cursors.WaitCursor;
-                            dtChon_Old = new DataTable();
-                            dtICD_Old = new DataTable();
 
                             // The save reads what the chosen grid is bound to, not the dtChon
                             // field directly. The two are the same table after every move above.
                             objAdapters.updateCauHinh((DataTable)dgCauHinh.DataSource, txtMaCLS.Text);
+                            // The snapshots are dropped only once the save went through, so that
+                            // "Bỏ qua" still puts both grids back after a failed save.
+                            dtChon_Old = new DataTable();
+                            dtICD_Old = new DataTable();
 
                             this.Cursor = Cursors.Default;
                             // After saving, both tabs are unlocked and view mode is restored.
@@ -460,6 +463,7 @@ namespace Treat.MR.Forms
             }
             catch (Exception ex)
             {
+                this.Cursor = Cursors.Default;
                 if (ex.ToString().IndexOf("Object reference not set to an instance of an object") != -1)
                 {
                     XMsgBox.Warn("Chưa chọn dữ liệu !");

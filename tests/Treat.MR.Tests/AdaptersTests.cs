@@ -57,6 +57,13 @@ namespace Treat.MR.Tests
                 2, 0, "", 2100, "TM", "", "", "", "", "");
         }
 
+        private void SuaToa(DataTable pChiTiet)
+        {
+            ad.UpdateToaThuoc("1", 0, "HD001", NGAY, NGAY, "xbb", "BN01", "BA01", "BHYT", "NV01", "K01", 0, "A00",
+                "Tả", "", "", 3300, 0, 1, "", "MAY1", "WIN1", THANG, NAM, "", pChiTiet, KHO, "KHO", "TMN", NGAY.AddHours(9),
+                2, 0, "", 3150, "CK", "", "", "", "", "");
+        }
+
         private object TonKho(string pSoLo, string pCot)
         {
             return GiaTri("SELECT " + pCot + " FROM current.pstonkho WHERE solo = '" + pSoLo + "'");
@@ -118,8 +125,17 @@ namespace Treat.MR.Tests
         public void LuuToaThuoc_VaTraCuuToa()
         {
             DataTable vChiTiet = KeThuoc(6);
+            foreach (DataRow vDong in vChiTiet.Rows)
+            {
+                vDong["sang"] = 1;
+                vDong["toi"] = 2;
+            }
             LuuToa(vChiTiet);
 
+            DataTable vDaLuu = ad.getChungTuDetail("HD001", "BN01", "BA01", 0, 0);
+            Assert.Equal(new[] { "1", "1" }, Cot(vDaLuu, "sang"));
+            Assert.Equal(new[] { "2", "2" }, Cot(vDaLuu, "toi"));
+            Assert.Equal(new[] { "1", "1" }, Cot(vDaLuu, "thuock"));
             DataRow vToa = ad.getChungTu("BN01", "BA01", 0).Rows.Cast<DataRow>().Single();
             Assert.Equal("TM", vToa["thanhtoan"]);
             Assert.Equal("Trần Thị Bình", vToa["hotennv"]);
@@ -148,12 +164,17 @@ namespace Treat.MR.Tests
         public void SuaVaXoaToaThuoc()
         {
             LuuToa(KeThuoc(6));
+            DataTable vThieu = ad.getChungTuDetail("HD001", "BN01", "BA01", 0, 0);
+            vThieu.Rows[0]["solo"] = "L9";
+            using (new HopThoai(System.Windows.Forms.DialogResult.OK))
+                Assert.Equal("Khi điều chỉnh, mặt hàng : TH01 không đủ tồn kho !", Assert.Throws<Exception>(() => SuaToa(vThieu)).Message);
+            Assert.Equal("TM", ad.getChungTu("BN01", "BA01", 0).Rows.Cast<DataRow>().Single()["thanhtoan"]);
+            Assert.Equal(0L, GiaTri("SELECT count(*) FROM current.pshdxn WHERE xoa = 1"));
+
             DataTable vChiTiet = ad.getChungTuDetail("HD001", "BN01", "BA01", 0, 0);
             vChiTiet.Select("solo = 'L2'")[0]["trangthai"] = "2";
             vChiTiet.Select("solo = 'L1'")[0]["soluong"] = 3;
-            ad.UpdateToaThuoc("1", 0, "HD001", NGAY, NGAY, "xbb", "BN01", "BA01", "BHYT", "NV01", "K01", 0, "A00",
-                "Tả", "", "", 3300, 0, 1, "", "MAY1", "WIN1", THANG, NAM, "", vChiTiet, KHO, "KHO", "TMN", NGAY.AddHours(9),
-                2, 0, "", 3150, "CK", "", "", "", "", "");
+            SuaToa(vChiTiet);
             Assert.Equal("CK", ad.getChungTu("BN01", "BA01", 0).Rows.Cast<DataRow>().Single()["thanhtoan"]);
             Assert.Equal(new[] { "3" }, Cot(ad.getChungTuDetail("HD001", "BN01", "BA01", 0, 0), "soluong"));
             Assert.Equal(2L, GiaTri("SELECT count(*) FROM current.pshdxn WHERE xoa = 1"));
@@ -294,6 +315,7 @@ namespace Treat.MR.Tests
             Assert.False(ad.KiemTraLoTonKho(THANG, NAM, "TH01", 1000, 1300, "01/2028", "L2", "", KHO, ""));
             Assert.True(ad.KiemTraLoTonKho(THANG, NAM, "TH01", 1000, 1100, "01/2027", "T1", "", "", "TT1"));
             Assert.True(ad.Compare2Colums(2, KHO, "HD001", "TH01", 1000, 1100, "01/2027", "L1", "", THANG, NAM, ""));
+            Assert.False(ad.Compare2Colums(5, KHO, "HD001", "TH01", 1000, 1100, "01/2027", "L1", "", THANG, NAM, ""));
             Assert.False(ad.Compare2Colums(2, KHO, "HD001", "TH01", 1000, 1100, "01/2027", "L9", "", THANG, NAM, ""));
 
             DataTable vChiTiet = ChiTietMoi();
@@ -302,6 +324,18 @@ namespace Treat.MR.Tests
             vDong["mahh"] = "TH02";
             vChiTiet.Rows.Add(vDong);
             Assert.Equal("Ibuprofen Cấp độ: Nặng\n", ad.KiemTraTuongTacThuoc(vChiTiet, "TH01"));
+
+            ThucThi("UPDATE current.pstonkho SET giaxuat = 1200.5 WHERE solo = 'L2'");
+            System.Globalization.CultureInfo vVanHoa = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("vi-VN");
+            try
+            {
+                Assert.Equal(10d, ad.GetHangHoaTonCuoi(THANG, NAM, KHO, "TH01", 1000, 1200.5, "01/2028", "", "L2", ""));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = vVanHoa;
+            }
         }
 
         [Fact]

@@ -173,6 +173,26 @@ namespace Treat.MR.Tests
         }
 
         [Fact]
+        public void CapNhat_ChuyenTatCa_ChiDongQuaBoLoc()
+        {
+            MoCauHinh();
+            Bam("btnAdd");
+            View("dgICD").ActiveFilterString = "[maicd] Like 'A%'";
+            using (HopThoai vHop = new HopThoai(DialogResult.Yes))
+                Bam("btnChonAll");
+            View("dgICD").ActiveFilterString = "";
+            Assert.Equal(new[] { "C00" }, Cot("dgICD", "maicd"));
+            Assert.Equal(new[] { "A01", "A00" }, Cot("dgCauHinh", "maicd"));
+
+            View("dgCauHinh").ActiveFilterString = "[maicd] = 'A00'";
+            using (HopThoai vHop = new HopThoai(DialogResult.Yes))
+                Bam("btnBoChonAll");
+            View("dgCauHinh").ActiveFilterString = "";
+            Assert.Equal(new[] { "A00", "C00" }, Cot("dgICD", "maicd").OrderBy(m => m));
+            Assert.Equal(new[] { "A01" }, Cot("dgCauHinh", "maicd"));
+        }
+
+        [Fact]
         public void CapNhat_KhongCoDongChon_CanhBao()
         {
             MoCauHinh();
