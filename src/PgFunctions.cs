@@ -102,16 +102,13 @@ namespace Treat.MR
 
         public virtual object GetOneValueStore(string pStoreName, params object[] pTS)
 		{
-            Npgsql.NpgsqlCommand vCmd;
-            vCmd = new Npgsql.NpgsqlCommand(pStoreName, bsConn);
+            Npgsql.NpgsqlCommand vCmd = new Npgsql.NpgsqlCommand(pStoreName, bsConn);
 			vCmd.CommandType = System.Data.CommandType.StoredProcedure;
-			object vKQ;
 			for(int i=0;i<pTS.Length;i++)
 			{
 				vCmd.Parameters.AddWithValue("",pTS[i]);
 			}
-			vKQ = vCmd.ExecuteScalar();
-			return vKQ;
+			return vCmd.ExecuteScalar();
 		}
 		public int ExecuteNonQuery(Npgsql.NpgsqlTransaction transaction, System.Data.CommandType commandType, string commandText, params Npgsql.NpgsqlParameter[] commandParameters)
 		{
@@ -471,12 +468,7 @@ namespace Treat.MR
                 vParams.Add(TextParam("madv", pMaTT));
             }
             object vHangHoaTonCuoi = FirstValue(vSql, vParams.ToArray());
-            string vHangHoaTonCuoiStr = vHangHoaTonCuoi != null ? vHangHoaTonCuoi.ToString() : null;
-            if (vHangHoaTonCuoiStr == null)
-            {
-                vHangHoaTonCuoiStr = "";
-            }
-            return System.Convert.ToDouble(vHangHoaTonCuoiStr != "" ? vHangHoaTonCuoi : 0);
+            return System.Convert.ToDouble(vHangHoaTonCuoi?.ToString() != "" ? vHangHoaTonCuoi : 0);
         }
 
         public double GetHangHoaTonCuoi(string pThangKT, string pNamKT, string pKhoCP, string pMaHH
@@ -534,12 +526,7 @@ namespace Treat.MR
                 vParams.Add(TextParam("madv", pMaTT));
             }
             object vHangHoaTonCuoi = FirstValue(vSql, vParams.ToArray());
-            string vHangHoaTonCuoiStr = vHangHoaTonCuoi != null ? vHangHoaTonCuoi.ToString() : null;
-            if (vHangHoaTonCuoiStr == null)
-            {
-                vHangHoaTonCuoiStr = "";
-            }
-            return System.Convert.ToDouble(vHangHoaTonCuoiStr != "" ? vHangHoaTonCuoi : 0);
+            return System.Convert.ToDouble(vHangHoaTonCuoi?.ToString() != "" ? vHangHoaTonCuoi : 0);
         }
 
         public System.Collections.Hashtable GetHangHoa(string pHangHoa)
@@ -564,7 +551,7 @@ namespace Treat.MR
             {
                 foreach (System.Data.DataRow dr in pChiTiet.Rows)
                 {
-                    vMaHangHoa.Add(dr["mahh"]?.ToString() ?? "");
+                    vMaHangHoa.Add(dr["mahh"].ToString());
                 }
                 Npgsql.NpgsqlParameter vDsMaHH = new Npgsql.NpgsqlParameter("dsmahh", NpgsqlTypes.NpgsqlDbType.Array | NpgsqlTypes.NpgsqlDbType.Text);
                 vDsMaHH.Value = vMaHangHoa.ToArray();
@@ -589,7 +576,7 @@ namespace Treat.MR
                 else
                     foreach (System.Data.DataRow dr in vDataTable.Rows)
                     {
-                        vResult = vResult + dr["tenhh"]?.ToString() + " Cấp độ: " + dr["capdo"]?.ToString() + "\n";
+                        vResult = vResult + dr["tenhh"].ToString() + " Cấp độ: " + dr["capdo"].ToString() + "\n";
                     }
             }
             return vResult;
