@@ -140,7 +140,6 @@ namespace Treat.MR.Classes
                 strSQL += "     LEFT JOIN current.dmdonvi dv ON nt.madv = dv.madv ";
                 strSQL += "     LEFT JOIN current.dmhsba hs ON nt.mahsba = hs.mahsba ";
                 strSQL += " ORDER BY nt.maba, nt.thangkt, nt.namkt DESC ";
-                strSQL = strSQL ?? "";
                 dtData = this.getTable(strSQL);
             }
             catch (Exception ex)
@@ -168,7 +167,6 @@ namespace Treat.MR.Classes
                 strSQL += " FROM current.thangkt ";
                 strSQL += " WHERE thangkt = :thangkt ";
                 strSQL += "     AND namkt = :namkt ";
-                strSQL = strSQL ?? "";
             }
             catch (Exception ex)
             {
@@ -516,7 +514,6 @@ namespace Treat.MR.Classes
                 strSQL += "     and lower(a.loaixn) = 'xbb'";
                 strSQL += "     and coalesce(a.noitru,0) = " + pNoiTru;
                 strSQL += "   order by a.stt ";
-                strSQL = strSQL ?? "";
             }
             else
             {
@@ -536,7 +533,6 @@ namespace Treat.MR.Classes
                 strSQL += "     and lower(a.loaixn) = 'xbb'";
                 strSQL += "     and coalesce(a.noitru,0) = " + pNoiTru;
                 strSQL += "   order by a.stt ";
-                strSQL = strSQL ?? "";
             }
 
             return this.GetTableParams(strSQL, null, Par("sohd", pSoHD ?? ""), Par("mabn", pMaBN ?? ""), Par("maba", pMaBA ?? ""));
@@ -558,9 +554,8 @@ namespace Treat.MR.Classes
                             "  and a.namkt     = :namkt" +
                             "  and a.tenmay    = :tenmay" +
                             "  and a.loaixn    = :loaixn";
-            Hashtable dt = new Hashtable();
-            dt = this.GetOneRowParams(strSQL, pTrans, Par("thangkt", pThangKT ?? ""), Par("namkt", pNamKT ?? ""), Par("tenmay", pTenMay ?? ""), Par("loaixn", pLoaiXN ?? ""));
-            if (dt != null && dt.Count > 0)
+            Hashtable hasRow = this.GetOneRowParams(strSQL, pTrans, Par("thangkt", pThangKT ?? ""), Par("namkt", pNamKT ?? ""), Par("tenmay", pTenMay ?? ""), Par("loaixn", pLoaiXN ?? ""));
+            if (hasRow != null && hasRow.Count > 0)
                 return true;
             return false;
         }
@@ -633,28 +628,28 @@ namespace Treat.MR.Classes
                 this.funInsert(strColumn, pType, "current.chungtu", pValue, pTrans);
                 foreach (DataRow dr in pDtChiTiet.Rows)
                 {
-                    if ((dr["mahh"]?.ToString() ?? "") == "" && (dr["sohd"]?.ToString() ?? "") != pSoHD)
+                    if (dr["mahh"].ToString() == "" && dr["sohd"].ToString() != pSoHD)
                     {
                         continue;
                     }
                     else
                     {
-                        if ((dr["trangthai"]?.ToString() ?? "") != "2")
+                        if (dr["trangthai"].ToString() != "2")
                         {
-                            decimal pSoLuong = decimal.Parse("0" + dr["soluong"]?.ToString());
-                            decimal pSang = decimal.Parse("0" + dr["sang"]?.ToString());
-                            decimal pTrua = decimal.Parse("0" + dr["trua"]?.ToString());
-                            decimal pChieu = decimal.Parse("0" + dr["chieu"]?.ToString());
-                            decimal pToi = decimal.Parse("0" + dr["toi"]?.ToString());
-                            decimal pGiaBan = decimal.Parse("0" + dr["giaban"]?.ToString());
-                            decimal pThanhTienTemp = decimal.Parse("0" + dr["thanhtien"]?.ToString());
-                            decimal pTienVAT = decimal.Parse("0" + dr["tienvat"]?.ToString()); ;
-                            decimal pGiaBHYT = decimal.Parse("0" + dr["giabhyt"]?.ToString());
-                            decimal pThanhTienBHYTTemp = decimal.Parse("0" + dr["thanhtienbhyt"]?.ToString());
-                            decimal pGiaKC = decimal.Parse("0" + dr["giakc"]?.ToString());
-                            decimal pStt = decimal.Parse("0" + dr["stt"]?.ToString());
-                            decimal pBHYT = decimal.Parse("0" + this.GetHangHoaBHYT(dr["mahh"]?.ToString() ?? "")?.ToString());
-                            decimal pThuocK = decimal.Parse("0" + this.GetThuocK(dr["mahh"]?.ToString() ?? "", "")?.ToString());
+                            decimal pSoLuong = decimal.Parse("0" + dr["soluong"].ToString());
+                            decimal pSang = decimal.Parse("0" + dr["sang"].ToString());
+                            decimal pTrua = decimal.Parse("0" + dr["trua"].ToString());
+                            decimal pChieu = decimal.Parse("0" + dr["chieu"].ToString());
+                            decimal pToi = decimal.Parse("0" + dr["toi"].ToString());
+                            decimal pGiaBan = decimal.Parse("0" + dr["giaban"].ToString());
+                            decimal pThanhTienTemp = decimal.Parse("0" + dr["thanhtien"].ToString());
+                            decimal pTienVAT = decimal.Parse("0" + dr["tienvat"].ToString());
+                            decimal pGiaBHYT = decimal.Parse("0" + dr["giabhyt"].ToString());
+                            decimal pThanhTienBHYTTemp = decimal.Parse("0" + dr["thanhtienbhyt"].ToString());
+                            decimal pGiaKC = decimal.Parse("0" + dr["giakc"].ToString());
+                            decimal pStt = decimal.Parse("0" + dr["stt"].ToString());
+                            decimal pBHYT = decimal.Parse("0" + this.GetHangHoaBHYT(dr["mahh"].ToString())?.ToString());
+                            decimal pThuocK = decimal.Parse("0" + this.GetThuocK(dr["mahh"].ToString(), "")?.ToString());
                             string[] strColumn1 = {"loaitoa","sohd", "ngayhd", "ngaylap","loaixn","madt", "mabn", "makh","khochan","khole","noitru","madv",
                                                 "mahh", "giavat","giaban","solo","handung", "visa","soluong","thanhtien","cachuong",
                                                 "taikhoan", "tenmay", "thangkt", "namkt","kyhieu","giolap",
@@ -731,17 +726,17 @@ namespace Treat.MR.Classes
             {
                 foreach (DataRow dr in pDtChiTiet.Rows)
                 {
-                    if ((dr["mahh"]?.ToString() ?? "") == "" && (dr["sohd"]?.ToString() ?? "") != pSoHD)
+                    if (dr["mahh"].ToString() == "" && dr["sohd"].ToString() != pSoHD)
                     {
                         continue;
                     }
                     else
                     {
-                        if ((dr["trangthai"]?.ToString() ?? "") != "2")
+                        if (dr["trangthai"].ToString() != "2")
                         {
-                            if (!KiemTraLoTonKho(pThangKT, pNamKT, dr["mahh"]?.ToString() ?? "", dr["giavat"], dr["giaban"], dr["handung"]?.ToString() ?? "", dr["solo"]?.ToString() ?? "", dr["visa"]?.ToString() ?? "", pKhoCP, dr["tutruc"]?.ToString() ?? ""))
+                            if (!KiemTraLoTonKho(pThangKT, pNamKT, dr["mahh"].ToString(), dr["giavat"], dr["giaban"], dr["handung"].ToString(), dr["solo"].ToString(), dr["visa"].ToString(), pKhoCP, dr["tutruc"].ToString()))
                             {
-                                throw new Exception("Khi điều chỉnh, mặt hàng : " + dr["mahh"]?.ToString() + " không đủ tồn kho !");
+                                throw new Exception("Khi điều chỉnh, mặt hàng : " + dr["mahh"].ToString() + " không đủ tồn kho !");
                             }
                         }
                     }
@@ -862,8 +857,8 @@ namespace Treat.MR.Classes
                                    and coalesce(solo,'') = :solo
                                    and coalesce(madv,'') = ''";
                         this.ExecuteParams(strSQL, pTrans, Par("soluong", dr["soluong"]), Par("khocp", pKhoCP ?? ""), Par("thangkt", pThangKT ?? ""), Par("namkt", pNamKT ?? ""),
-                            Par("mahh", dr["mahh"]?.ToString() ?? ""), Par("giavat", dr["giavat"]), Par("giaxuat", dr["giaban"]),
-                            Par("handung", dr["handung"]?.ToString() ?? ""), Par("solo", dr["solo"]?.ToString() ?? ""));
+                            Par("mahh", dr["mahh"].ToString()), Par("giavat", dr["giavat"]), Par("giaxuat", dr["giaban"]),
+                            Par("handung", dr["handung"].ToString()), Par("solo", dr["solo"].ToString()));
                     }
                 }
                 strSQL = "update current.pshdxn set "
@@ -935,10 +930,10 @@ namespace Treat.MR.Classes
                         selTamXuat.Parameters.AddWithValue("khocp", pKhoCP ?? "");
                         selTamXuat.Parameters.AddWithValue("thangkt", pThangKT ?? "");
                         selTamXuat.Parameters.AddWithValue("namkt", pNamKT ?? "");
-                        selTamXuat.Parameters.AddWithValue("mahh", dr["mahh"]?.ToString() ?? "");
-                        selTamXuat.Parameters.AddWithValue("giavat", dr["giavat"] ?? DBNull.Value);
-                        selTamXuat.Parameters.AddWithValue("giaxuat", dr["giaban"] ?? DBNull.Value);
-                        selTamXuat.Parameters.AddWithValue("handung", dr["handung"]?.ToString() ?? "");
+                        selTamXuat.Parameters.AddWithValue("mahh", dr["mahh"].ToString());
+                        selTamXuat.Parameters.AddWithValue("giavat", dr["giavat"]);
+                        selTamXuat.Parameters.AddWithValue("giaxuat", dr["giaban"]);
+                        selTamXuat.Parameters.AddWithValue("handung", dr["handung"].ToString());
                         double dblTamXuat = Convert.ToDouble(selTamXuat.ExecuteScalar());
                         double dblSoLuong = 0;
                         if (dblTamXuat >= Convert.ToDouble(dr["soluong"]))
@@ -957,8 +952,8 @@ namespace Treat.MR.Classes
                                    and coalesce(handung,'') = :handung
                                    and coalesce(madv,'') = ''";
                         this.ExecuteParams(strSQL, pTrans, Par("soluong", dblSoLuong), Par("khocp", pKhoCP ?? ""), Par("thangkt", pThangKT ?? ""), Par("namkt", pNamKT ?? ""),
-                            Par("mahh", dr["mahh"]?.ToString() ?? ""), Par("giavat", dr["giavat"]), Par("giaxuat", dr["giaban"]),
-                            Par("handung", dr["handung"]?.ToString() ?? ""));
+                            Par("mahh", dr["mahh"].ToString()), Par("giavat", dr["giavat"]), Par("giaxuat", dr["giaban"]),
+                            Par("handung", dr["handung"].ToString()));
                     }
                 }
                 strSQL = "update current.pshdxn set "
@@ -1068,24 +1063,24 @@ namespace Treat.MR.Classes
             {
                 if (pSuaHang)
                 {
-                    DataTable pdtLoHH = GetCacLoHangHoa(pThangKT, pNamKT, pMaHang, pKhoCP, pMaTT);
-                    foreach (DataRow dr in pdtLoHH.Rows)
+                    DataTable dtLoHH = GetCacLoHangHoa(pThangKT, pNamKT, pMaHang, pKhoCP, pMaTT);
+                    foreach (DataRow dr in dtLoHH.Rows)
                     {
                         foreach (DataRow drChiTiet in pDtChiTiet.Rows)
                         {
                             //so sanh tung dong HH trong chi tiet chung tu vs table ton kho
-                            if ((dr["mahh"].Equals(drChiTiet["mahh"])) && (dr["giavat"].Equals(drChiTiet["giavat"])) && (dr["giaxuat"].Equals(drChiTiet["giaban"])) && (dr["handung"].Equals(drChiTiet["handung"])) && ((drChiTiet["trangthai"]?.ToString() ?? "") != "2"))
+                            if ((dr["mahh"].Equals(drChiTiet["mahh"])) && (dr["giavat"].Equals(drChiTiet["giavat"])) && (dr["giaxuat"].Equals(drChiTiet["giaban"])) && (dr["handung"].Equals(drChiTiet["handung"])) && (drChiTiet["trangthai"].ToString() != "2"))
                             {
                                 dr["toncuoi"] = Convert.ToDouble(dr["toncuoi"]) + Convert.ToDouble(drChiTiet["soluong"]);
                                 drChiTiet["trangthai"] = 1;
-                                pdtLoHH.AcceptChanges();
+                                dtLoHH.AcceptChanges();
                             }
                         }
                         pDtChiTiet.AcceptChanges();
                     }
                     trans = this.bsConn.BeginTransaction();
                     double dblTemp = 0;
-                    foreach (DataRow dr in pdtLoHH.Rows)
+                    foreach (DataRow dr in dtLoHH.Rows)
                     {
                         double dblTonCuoi = Convert.ToDouble(dr["toncuoi"]);
                         if (dblTonCuoi > 0)
@@ -1107,9 +1102,9 @@ namespace Treat.MR.Classes
                             if (dblTonCuoi >= pSoLuong)
                             {
                                 dnew["soluong"] = pSoLuong;
-                                double dblThanhTien = pSoLuong * Math.Round(Convert.ToDouble("0" + dr["giaxuat"]?.ToString()), this.isole, MidpointRounding.AwayFromZero);
-                                double dblTienVAT = pSoLuong * Math.Round(Convert.ToDouble("0" + dr["giavat"]?.ToString()), this.isole, MidpointRounding.AwayFromZero);
-                                double dblThanhTienBHYT = pSoLuong * Math.Round(Convert.ToDouble((dr["giabhyt"]?.ToString() ?? "") == "" ? 0 : dr["giabhyt"]), this.isole, MidpointRounding.AwayFromZero);
+                                double dblThanhTien = pSoLuong * Math.Round(Convert.ToDouble("0" + dr["giaxuat"].ToString()), this.isole, MidpointRounding.AwayFromZero);
+                                double dblTienVAT = pSoLuong * Math.Round(Convert.ToDouble("0" + dr["giavat"].ToString()), this.isole, MidpointRounding.AwayFromZero);
+                                double dblThanhTienBHYT = pSoLuong * Math.Round(Convert.ToDouble(dr["giabhyt"].ToString() == "" ? 0 : dr["giabhyt"]), this.isole, MidpointRounding.AwayFromZero);
                                 dnew["thanhtien"] = dblThanhTien;
                                 dnew["tienvat"] = dblTienVAT;
                                 dnew["thanhtienbhyt"] = dblThanhTienBHYT;
@@ -1123,9 +1118,9 @@ namespace Treat.MR.Classes
                                 dnew["trua"] = 0;
                                 dnew["chieu"] = 0;
                                 dnew["toi"] = 0;
-                                double dblThanhTien = dblTonCuoi * Math.Round(Convert.ToDouble("0" + dr["giaxuat"]?.ToString()), this.isole, MidpointRounding.AwayFromZero);
-                                double dblTienVAT = dblTonCuoi * Math.Round(Convert.ToDouble("0" + dr["giavat"]?.ToString()), this.isole, MidpointRounding.AwayFromZero);
-                                double dblThanhTienBHYT = dblTonCuoi * Math.Round(Convert.ToDouble((dr["giabhyt"]?.ToString() ?? "") == "" ? 0 : dr["giabhyt"]), this.isole, MidpointRounding.AwayFromZero);
+                                double dblThanhTien = dblTonCuoi * Math.Round(Convert.ToDouble("0" + dr["giaxuat"].ToString()), this.isole, MidpointRounding.AwayFromZero);
+                                double dblTienVAT = dblTonCuoi * Math.Round(Convert.ToDouble("0" + dr["giavat"].ToString()), this.isole, MidpointRounding.AwayFromZero);
+                                double dblThanhTienBHYT = dblTonCuoi * Math.Round(Convert.ToDouble(dr["giabhyt"].ToString() == "" ? 0 : dr["giabhyt"]), this.isole, MidpointRounding.AwayFromZero);
                                 dnew["thanhtien"] = dblThanhTien;
                                 dnew["tienvat"] = dblTienVAT;
                                 dnew["thanhtienbhyt"] = dblThanhTienBHYT;
@@ -1147,13 +1142,13 @@ namespace Treat.MR.Classes
                     DataTable dt2 = pDtChiTiet.DefaultView.ToTable();
                     foreach (DataRow dr in dt1.Rows)
                     {
-                        this.CNTonKho(dr["tutruc"].ToString().Trim(), pKhoCP, pSoHD, dr["mahh"]?.ToString() ?? "", dr["giavat"], dr["giaban"]
-                                                , dr["handung"]?.ToString() ?? "", -Convert.ToDouble("0" + dr["soluong"]?.ToString()), pThangKT, pNamKT, trans);
+                        this.CNTonKho(dr["tutruc"].ToString().Trim(), pKhoCP, pSoHD, dr["mahh"].ToString(), dr["giavat"], dr["giaban"]
+                                                , dr["handung"].ToString(), -Convert.ToDouble("0" + dr["soluong"].ToString()), pThangKT, pNamKT, trans);
                     }
                     foreach (DataRow dr in dt2.Rows)
                     {
-                        this.CNTonKho(dr["tutruc"].ToString().Trim(), pKhoCP, pSoHD, dr["mahh"]?.ToString() ?? "", dr["giavat"], dr["giaban"]
-                                                , dr["handung"]?.ToString() ?? "", Convert.ToDouble("0" + dr["soluong"]?.ToString()), pThangKT, pNamKT, trans);
+                        this.CNTonKho(dr["tutruc"].ToString().Trim(), pKhoCP, pSoHD, dr["mahh"].ToString(), dr["giavat"], dr["giaban"]
+                                                , dr["handung"].ToString(), Convert.ToDouble("0" + dr["soluong"].ToString()), pThangKT, pNamKT, trans);
                     }
                     trans.Commit();
                 }
@@ -1165,10 +1160,10 @@ namespace Treat.MR.Classes
                     trans = this.bsConn.BeginTransaction();
                     foreach (DataRow dr in pDtChiTiet.Rows)
                     {
-                        string strMahh = (dr["mahh"]?.ToString() ?? "");
-                        string strTrangthai = (dr["trangthai"]?.ToString() ?? "");
-                        int intTemp = Convert.ToInt32("0" + dr["stt"]?.ToString());
-                        if (((strTrangthai != "2")) && (pMaHang == strMahh))
+                        string strMahh = dr["mahh"].ToString();
+                        string strTrangthai = dr["trangthai"].ToString();
+                        int intTemp = Convert.ToInt32("0" + dr["stt"].ToString());
+                        if ((strTrangthai != "2") && (pMaHang == strMahh))
                         {
                             dblSoLuongOb += Convert.ToDouble(dr["soluong"]);
                             if (intSTT == -1) intSTT = intTemp;
@@ -1176,21 +1171,21 @@ namespace Treat.MR.Classes
                     }
                     foreach (DataRow dr in pDtLoHH.Rows)
                     {
-                        string strMahh = (dr["mahh"]?.ToString() ?? "");
+                        string strMahh = dr["mahh"].ToString();
                         double dbgiavat = Convert.ToDouble(dr["giavat"]);
                         double dbgiaban = Convert.ToDouble(dr["giaxuat"]);
-                        string strhandung = (dr["handung"]?.ToString() ?? "");
+                        string strhandung = dr["handung"].ToString();
                         foreach (DataRow drC in pDtChiTiet.Rows)
                         {
-                            string strMahhC = (drC["mahh"]?.ToString() ?? "");
+                            string strMahhC = drC["mahh"].ToString();
                             double dbgiavatC = Convert.ToDouble(drC["giavat"]);
                             double dbgiabanC = Convert.ToDouble(drC["giaban"]);
                             double dblSoLuongC = -Convert.ToDouble(drC["soluong"]);
-                            string strHandungC = (drC["handung"]?.ToString() ?? "");
-                            string strSoLoC = (drC["solo"]?.ToString() ?? "");
-                            string strVisaC = (drC["visa"]?.ToString() ?? "");
-                            string strTrangThaiC = (drC["trangthai"]?.ToString() ?? "");
-                            if (((strTrangThaiC != "2")) && (strMahh == strMahhC) && (dbgiavat == dbgiavatC) && (dbgiaban == dbgiabanC) && (strhandung == strHandungC))
+                            string strHandungC = drC["handung"].ToString();
+                            string strSoLoC = drC["solo"].ToString();
+                            string strVisaC = drC["visa"].ToString();
+                            string strTrangThaiC = drC["trangthai"].ToString();
+                            if ((strTrangThaiC != "2") && (strMahh == strMahhC) && (dbgiavat == dbgiavatC) && (dbgiaban == dbgiabanC) && (strhandung == strHandungC))
                             {
                                 if (pStatus != "S")
                                 {
@@ -1232,9 +1227,9 @@ namespace Treat.MR.Classes
                             if (dblTonCuoi >= pSoLuong)
                             {
                                 dnew["soluong"] = pSoLuong;
-                                double dblThanhTien = pSoLuong * Math.Round(Convert.ToDouble("0" + dr["giaxuat"]?.ToString()), this.isole, MidpointRounding.AwayFromZero);
-                                double dblTienVAT = pSoLuong * Math.Round(Convert.ToDouble("0" + dr["giavat"]?.ToString()), this.isole, MidpointRounding.AwayFromZero);
-                                double dblThanhTienBHYT = pSoLuong * Math.Round(Convert.ToDouble((dr["giabhyt"]?.ToString() ?? "") == "" ? 0 : dr["giabhyt"]), this.isole, MidpointRounding.AwayFromZero);
+                                double dblThanhTien = pSoLuong * Math.Round(Convert.ToDouble("0" + dr["giaxuat"].ToString()), this.isole, MidpointRounding.AwayFromZero);
+                                double dblTienVAT = pSoLuong * Math.Round(Convert.ToDouble("0" + dr["giavat"].ToString()), this.isole, MidpointRounding.AwayFromZero);
+                                double dblThanhTienBHYT = pSoLuong * Math.Round(Convert.ToDouble(dr["giabhyt"].ToString() == "" ? 0 : dr["giabhyt"]), this.isole, MidpointRounding.AwayFromZero);
                                 dnew["thanhtien"] = dblThanhTien;
                                 dnew["tienvat"] = dblTienVAT;
                                 dnew["thanhtienbhyt"] = dblThanhTienBHYT;
@@ -1248,9 +1243,9 @@ namespace Treat.MR.Classes
                                 dnew["trua"] = 0;
                                 dnew["chieu"] = 0;
                                 dnew["toi"] = 0;
-                                double dblThanhTien = dblTonCuoi * Math.Round(Convert.ToDouble("0" + dr["giaxuat"]?.ToString()), this.isole, MidpointRounding.AwayFromZero);
-                                double dblTienVAT = dblTonCuoi * Math.Round(Convert.ToDouble("0" + dr["giavat"]?.ToString()), this.isole, MidpointRounding.AwayFromZero);
-                                double dblThanhTienBHYT = dblTonCuoi * Math.Round(Convert.ToDouble((dr["giabhyt"]?.ToString() ?? "") == "" ? 0 : dr["giabhyt"]), this.isole, MidpointRounding.AwayFromZero);
+                                double dblThanhTien = dblTonCuoi * Math.Round(Convert.ToDouble("0" + dr["giaxuat"].ToString()), this.isole, MidpointRounding.AwayFromZero);
+                                double dblTienVAT = dblTonCuoi * Math.Round(Convert.ToDouble("0" + dr["giavat"].ToString()), this.isole, MidpointRounding.AwayFromZero);
+                                double dblThanhTienBHYT = dblTonCuoi * Math.Round(Convert.ToDouble(dr["giabhyt"].ToString() == "" ? 0 : dr["giabhyt"]), this.isole, MidpointRounding.AwayFromZero);
                                 dnew["thanhtien"] = dblThanhTien;
                                 dnew["tienvat"] = dblTienVAT;
                                 dnew["thanhtienbhyt"] = dblThanhTienBHYT;
@@ -1262,13 +1257,13 @@ namespace Treat.MR.Classes
                             if (pStatus != "S")
                             {
                                 this.CNTonKho(dnew["tutruc"].ToString().Trim(),
-                                    pKhoCP, pSoHD, dr["mahh"]?.ToString() ?? "", dr["giavat"], dr["giaxuat"], dr["handung"]?.ToString() ?? ""
+                                    pKhoCP, pSoHD, dr["mahh"].ToString(), dr["giavat"], dr["giaxuat"], dr["handung"].ToString()
                                                 , dblTemp, pThangKT, pNamKT, trans);
                             }
                             else
                             {
                                 this.CNTonKho(dnew["tutruc"].ToString().Trim(),
-                                    pKhoCP, pSoHD, dr["mahh"]?.ToString() ?? "", dr["giavat"], dr["giaxuat"], dr["handung"]?.ToString() ?? ""
+                                    pKhoCP, pSoHD, dr["mahh"].ToString(), dr["giavat"], dr["giaxuat"], dr["handung"].ToString()
                                                 , dblTemp, pThangKT, pNamKT, trans);
                             }
 
@@ -1296,7 +1291,7 @@ namespace Treat.MR.Classes
             NpgsqlTransaction trans = this.bsConn.BeginTransaction();
             try
             {
-                this.CNTonKho(pMaTT, pKhoCP, pSoHD, pMahh, pGiavat, pGiaxuat, pHandung, (double)pSoLuong, pThangKT, pNamKT, trans);
+                this.CNTonKho(pMaTT, pKhoCP, pSoHD, pMahh, pGiavat, pGiaxuat, pHandung, pSoLuong, pThangKT, pNamKT, trans);
                 trans.Commit();
             }
             catch (Exception ex)
@@ -1317,8 +1312,8 @@ namespace Treat.MR.Classes
                 {
                     foreach (DataRow dr in pData.Rows)
                     {
-                        double dblSoLuong = -Convert.ToDouble("0" + dr["soluong"]?.ToString());
-                        this.CNTonKho(dr["tutruc"].ToString().Trim(), pKhoCP, dr["sohd"]?.ToString() ?? "", dr["mahh"]?.ToString() ?? "", dr["giavat"], dr["giaban"], dr["handung"]?.ToString() ?? "", dblSoLuong
+                        double dblSoLuong = -Convert.ToDouble("0" + dr["soluong"].ToString());
+                        this.CNTonKho(dr["tutruc"].ToString().Trim(), pKhoCP, dr["sohd"].ToString(), dr["mahh"].ToString(), dr["giavat"], dr["giaban"], dr["handung"].ToString(), dblSoLuong
                                                     , pThangKT, pNamKT, trans);
                     }
                 }
@@ -1326,14 +1321,14 @@ namespace Treat.MR.Classes
                 {
                     foreach (DataRow dr in pData.Rows)
                     {
-                        double dblSoLuong = -Convert.ToDouble("0" + dr["soluong"]?.ToString());
-                        this.CNTonKho(dr["tutruc"].ToString().Trim(), pKhoCP, dr["sohd"]?.ToString() ?? "", dr["mahh"]?.ToString() ?? "", dr["giavat"], dr["giaban"], dr["handung"]?.ToString() ?? "", dblSoLuong
+                        double dblSoLuong = -Convert.ToDouble("0" + dr["soluong"].ToString());
+                        this.CNTonKho(dr["tutruc"].ToString().Trim(), pKhoCP, dr["sohd"].ToString(), dr["mahh"].ToString(), dr["giavat"], dr["giaban"], dr["handung"].ToString(), dblSoLuong
                                                     , pThangKT, pNamKT, trans);
                     }
                     foreach (DataRow dr in pDataOld.Rows)
                     {
-                        double dblSoLuong = Convert.ToDouble("0" + dr["soluong"]?.ToString());
-                        this.CNTonKho(dr["tutruc"].ToString().Trim(), pKhoCP, dr["sohd"]?.ToString() ?? "", dr["mahh"]?.ToString() ?? "", dr["giavat"], dr["giaban"], dr["handung"]?.ToString() ?? "", dblSoLuong
+                        double dblSoLuong = Convert.ToDouble("0" + dr["soluong"].ToString());
+                        this.CNTonKho(dr["tutruc"].ToString().Trim(), pKhoCP, dr["sohd"].ToString(), dr["mahh"].ToString(), dr["giavat"], dr["giaban"], dr["handung"].ToString(), dblSoLuong
                                                     , pThangKT, pNamKT, trans);
                     }
                 }
@@ -1517,8 +1512,8 @@ namespace Treat.MR.Classes
                 {
                     foreach (DataRow dr in pThuoc.Rows)
                     {
-                        double dblSoLuong = Convert.ToDouble("0" + dr["soluong"]?.ToString());
-                        CNTruKho(dr["tutruc"].ToString().Trim(), pKhoCP, dr["sohd"]?.ToString() ?? "", dr["mahh"]?.ToString() ?? "", dr["giavat"], dr["giaban"], dr["handung"]?.ToString() ?? "", dr["solo"]?.ToString() ?? "", dr["visa"]?.ToString() ?? "", dblSoLuong, pThangKT, pNamKT, trans);
+                        double dblSoLuong = Convert.ToDouble("0" + dr["soluong"].ToString());
+                        CNTruKho(dr["tutruc"].ToString().Trim(), pKhoCP, dr["sohd"].ToString(), dr["mahh"].ToString(), dr["giavat"], dr["giaban"], dr["handung"].ToString(), dr["solo"].ToString(), dr["visa"].ToString(), dblSoLuong, pThangKT, pNamKT, trans);
                     }
                     setDaIn(pUserIn, pSoHD, pMaBN, pMaKH, pThangKT, pNamKT, trans);
                 }
@@ -1550,8 +1545,8 @@ namespace Treat.MR.Classes
                 {
                     foreach (DataRow dr in pThuoc.Rows)
                     {
-                        double dblSoLuong = Convert.ToDouble("0" + dr["soluong"]?.ToString());
-                        KhongLayThuoc(dr["tutruc"].ToString().Trim(), pKhoCP, dr["sohd"]?.ToString() ?? "", dr["mahh"]?.ToString() ?? "", dr["giavat"], dr["giaban"], dr["handung"]?.ToString() ?? "", dr["solo"]?.ToString() ?? "", dr["visa"]?.ToString() ?? "", dblSoLuong, pThangKT, pNamKT, trans);
+                        double dblSoLuong = Convert.ToDouble("0" + dr["soluong"].ToString());
+                        KhongLayThuoc(dr["tutruc"].ToString().Trim(), pKhoCP, dr["sohd"].ToString(), dr["mahh"].ToString(), dr["giavat"], dr["giaban"], dr["handung"].ToString(), dr["solo"].ToString(), dr["visa"].ToString(), dblSoLuong, pThangKT, pNamKT, trans);
                     }
                     setKhongLayThuoc(pSoHD, pMaBN, pMaKH, pThangKT, pNamKT, trans);
                 }
@@ -1901,7 +1896,7 @@ namespace Treat.MR.Classes
             }
             object objTonCuoi = GetOneValueParams(strSQL, null, Par("mahh", pMaHH.Trim().Replace("'", "")), Par("giaxuat", pGiaXuat),
                 Par("handung", pHandung ?? ""), Par("solo", pSoLo ?? ""), Par("thangkt", pThangkt ?? ""), Par("namkt", pNamkt ?? ""), parKho);
-            return Convert.ToDouble((objTonCuoi != null ? objTonCuoi.ToString() : null) != "" ? objTonCuoi : 0);
+            return Convert.ToDouble(objTonCuoi?.ToString() != "" ? objTonCuoi : 0);
         }
 
         /// <summary>
@@ -1923,8 +1918,8 @@ namespace Treat.MR.Classes
                 {
                     foreach (DataRow dr in pThuoc.Rows)
                     {
-                        double dblSoLuong = Convert.ToDouble("0" + dr["soluong"]?.ToString());
-                        PhucHoiToaThuoc(dr["tutruc"].ToString().Trim(), pKhoCP, dr["sohd"]?.ToString() ?? "", dr["mahh"]?.ToString() ?? "", dr["giavat"], dr["giaban"], dr["handung"]?.ToString() ?? "", dr["solo"]?.ToString() ?? "", dr["visa"]?.ToString() ?? "", dblSoLuong, pThangKT, pNamKT, trans);
+                        double dblSoLuong = Convert.ToDouble("0" + dr["soluong"].ToString());
+                        PhucHoiToaThuoc(dr["tutruc"].ToString().Trim(), pKhoCP, dr["sohd"].ToString(), dr["mahh"].ToString(), dr["giavat"], dr["giaban"], dr["handung"].ToString(), dr["solo"].ToString(), dr["visa"].ToString(), dblSoLuong, pThangKT, pNamKT, trans);
                     }
                     setPhucHoiToaThuoc(pSoHD, pMaBN, pMaKH, pThangKT, pNamKT, trans);
                 }
@@ -2145,7 +2140,7 @@ namespace Treat.MR.Classes
                 foreach (DataRow dr in dt.Rows)
                 {
                     object[,] objKeys = { { "macls", macls }, { "maicd", "" } };
-                    objKeys[1, 1] = dr["maicd"]?.ToString() ?? "";
+                    objKeys[1, 1] = dr["maicd"].ToString();
                     ExecuteNonQuery(this.trans, CommandType.Text, strInsCauHinh, CreateParameters.ParamArray(objKeys));
                 }
                 this.trans.Commit();
