@@ -34,8 +34,7 @@ namespace Treat.MR.Forms
         /// </summary>
         private void XfrmDMCLS_Load(System.Object sender, System.EventArgs e)
         {
-            System.Drawing.Size size = new System.Drawing.Size();
-            size = System.Windows.Forms.SystemInformation.WorkingArea.Size;
+            System.Drawing.Size size = System.Windows.Forms.SystemInformation.WorkingArea.Size;
             grDanhMuc.Width = size.Width / 2 - 35;
             grCauHinh.Width = size.Width / 2 - 35;
 
@@ -249,7 +248,7 @@ namespace Treat.MR.Forms
                 DataTable dtcopy = dtICD.Copy();
                 // This holds the rows visible under the filter, which are the ones to move.
                 DataTable dtcopy1 = new DataView(dtICD, viewICD.RowFilter, "", DataViewRowState.CurrentRows).ToTable();
-                DataTable dtaddnew = new DataTable();
+                DataTable dtaddnew;
                 var filter = viewICD.RowFilter;
                 // With no filter every row moves. Clone keeps the schema with no rows, so the
                 // available grid ends up empty but still has its columns.
@@ -261,11 +260,11 @@ namespace Treat.MR.Forms
                 {
                     // The complement of the filter gives the rows that must stay behind.
                     dtcopy.DefaultView.RowFilter = " NOT (" + filter + ")";
-                    dtaddnew = dtcopy.DefaultView.ToTable().Copy();
+                    dtaddnew = dtcopy.DefaultView.ToTable();
                 }
 
                 // When nothing is visible, nothing is asked and nothing changes.
-                if ((dtcopy1.Rows.Count > 0))
+                if (dtcopy1.Rows.Count > 0)
                 {
                     if (XMsgBox.Ques("Đồng ý chọn tất cả?"))
                     {
@@ -277,7 +276,6 @@ namespace Treat.MR.Forms
 
                         // dtICD is replaced by a new table rather than trimmed in place, so
                         // anything still holding the old table keeps the old rows.
-                        dtICD = new DataTable();
                         dtICD = dtaddnew.Copy();
                         dgICD.DataSource = dtICD;
                         this.Cursor = Cursors.Default;
@@ -352,7 +350,7 @@ namespace Treat.MR.Forms
             {
                 DataTable dtcopy = dtChon.Copy();
                 DataTable dtcopy1 = new DataView(dtChon, viewCauHinh.RowFilter, "", DataViewRowState.CurrentRows).ToTable();
-                DataTable dtaddnew = new DataTable();
+                DataTable dtaddnew;
                 var filter = viewCauHinh.RowFilter;
                 if (filter.Trim().Equals(""))
                 {
@@ -361,10 +359,10 @@ namespace Treat.MR.Forms
                 else
                 {
                     dtcopy.DefaultView.RowFilter = " NOT (" + filter + ")";
-                    dtaddnew = dtcopy.DefaultView.ToTable().Copy();
+                    dtaddnew = dtcopy.DefaultView.ToTable();
                 }
 
-                if ((dtcopy1.Rows.Count > 0))
+                if (dtcopy1.Rows.Count > 0)
                 {
                     if (XMsgBox.Ques("Đồng ý bỏ chọn tất cả?"))
                     {
@@ -375,7 +373,6 @@ namespace Treat.MR.Forms
                         dgICD.DataSource = dtICD;
 
                         // dtChon is replaced by a new table, as dtICD is in btnChonAll_Click.
-                        dtChon = new DataTable();
                         dtChon = dtaddnew.Copy();
                         dgCauHinh.DataSource = dtChon;
                         this.Cursor = Cursors.Default;
@@ -403,18 +400,16 @@ namespace Treat.MR.Forms
         {
             try
             {
-                string Name = sender.GetType().GetProperty("Name").GetValue(sender, null)?.ToString() ?? "";
-                switch (Name)
+                string strName = ((Control)sender).Name;
+                switch (strName)
                 {
                     case "btnAdd":
                         // In view mode, this starts editing. Both lists are snapshotted, the other
                         // tab is locked, and the move buttons are enabled.
                         if (btnAdd.Text == "Cập nhật")
                         {
-                            dtICD_Old = new DataTable();
                             dtICD_Old = dtICD.Copy();
 
-                            dtChon_Old = new DataTable();
                             dtChon_Old = dtChon.Copy();
 
                             setTab(xTab.SelectedTabPage.Name, false);
